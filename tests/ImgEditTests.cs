@@ -77,29 +77,29 @@ namespace ImgEditSprUtilCPC
 		}
 
 		// Runs press and answers each modal window it opens: a file dialog gets path in its file
-		// name box, a message box is read. Both are closed with their accept button. Returns the
-		// messages read.
+		// name box, a message box is read. Both are closed with their accept button, again at the
+		// next tick while they stay open. Returns the messages read.
 		static List<string> Answer(Action press, string path = null)
 		{
 			List<string> messages = new List<string>();
-			List<Form> answered = new List<Form>();
-			Timer timer = new Timer { Interval = 50 };
+			List<Form> read = new List<Form>();
+			Timer timer = new Timer { Interval = 200 };
 			timer.Tick += (sender, e) =>
 			{
-				Form window = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible && !answered.Contains(f));
+				Form window = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
 				if (window == null)
 				{
 					return;
 				}
-				answered.Add(window);
 				FieldInfo text = window.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-				if (text != null)
-				{
-					messages.Add((string)text.GetValue(window));
-				}
-				else
+				if (text == null)
 				{
 					window.Controls.OfType<ComboBox>().Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+				}
+				else if (!read.Contains(window))
+				{
+					read.Add(window);
+					messages.Add((string)text.GetValue(window));
 				}
 				((Button)window.AcceptButton).PerformClick();
 			};
@@ -109,9 +109,13 @@ namespace ImgEditSprUtilCPC
 			return messages;
 		}
 
+		// A new file in a folder of sprite files alone: the dialogs open on the last folder used,
+		// and Mono's file dialog can hang on closing while it makes thumbnails of images.
 		static string TempPath()
 		{
-			return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".spr");
+			string folder = Path.Combine(Path.GetTempPath(), "ImgEdit.Tests");
+			Directory.CreateDirectory(folder);
+			return Path.Combine(folder, Guid.NewGuid().ToString() + ".spr");
 		}
 
 		static byte[] StartingInks = { 1, 24, 20, 6, 26, 0, 2, 8, 10, 12, 14, 16, 18, 22, 24, 16 };
