@@ -118,7 +118,7 @@ namespace ImgEditSprUtilCPC
 			return Path.Combine(folder, Guid.NewGuid().ToString() + ".spr");
 		}
 
-		static byte[] StartingInks = { 1, 24, 20, 6, 26, 0, 2, 8, 10, 12, 14, 16, 18, 22, 24, 16 };
+		static readonly byte[] StartingInks = { 1, 24, 20, 6, 26, 0, 2, 8, 10, 12, 14, 16, 18, 22, 24, 16 };
 
 		[Fact]
 		public void StartOpensMode0With8x8SpriteAnd16Inks()
