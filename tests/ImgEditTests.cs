@@ -270,8 +270,7 @@ namespace ImgEditSprUtilCPC
 			File.WriteAllBytes(path, new byte[] { 1, 4, 2 }.Concat(inks).Concat(new byte[] { 1, 2, 3, 0, 0, 0, 0, 1 }).ToArray());
 			using (ImgEdit form = Open())
 			{
-				Get<ComboBox>(form, "cmbOperation").SelectedItem = "Load";
-				Assert.Empty(Answer(() => Get<Button>(form, "bntDo").PerformClick(), path));
+				Assert.Empty(Answer(() => Do(form, "Load"), path));
 				Assert.Equal(1, Get<NumericUpDown>(form, "numMode").Value);
 				Assert.Equal(8, Cells(form).Count());
 				Assert.Equal(2, Get<NumericUpDown>(form, "numHeight").Value);
@@ -304,11 +303,10 @@ namespace ImgEditSprUtilCPC
 			using (ImgEdit form = Open())
 			{
 				Press(Cell(form, 0, 0));
-				Get<ComboBox>(form, "cmbOperation").SelectedItem = "Load";
 				foreach (byte[] content in files)
 				{
 					File.WriteAllBytes(path, content);
-					Assert.Equal(new[] { "Invalid file format" }, Answer(() => Get<Button>(form, "bntDo").PerformClick(), path));
+					Assert.Equal(new[] { "Invalid file format" }, Answer(() => Do(form, "Load"), path));
 					Assert.Equal(64, Cells(form).Count());
 					Assert.Equal("0,0", Painted(form));
 				}
@@ -323,8 +321,7 @@ namespace ImgEditSprUtilCPC
 			using (ImgEdit form = Open())
 			{
 				Press(Cell(form, 1, 0));
-				Get<ComboBox>(form, "cmbOperation").SelectedItem = "Save";
-				Assert.Empty(Answer(() => Get<Button>(form, "bntDo").PerformClick(), path));
+				Assert.Empty(Answer(() => Do(form, "Save"), path));
 			}
 			byte[] expected = new byte[] { 0, 8, 8 }.Concat(StartingInks).Concat(new byte[64]).ToArray();
 			expected[20] = 1;
