@@ -479,6 +479,7 @@ namespace ImgEditSprUtilCPC
                 foreach (Label lblTinta in lblTintas)
                 {
                     this.Controls.Remove(lblTinta);
+                    lblTinta.Dispose();
                 }
             }
             if (numColores != null)
@@ -486,6 +487,7 @@ namespace ImgEditSprUtilCPC
                 foreach (NumericUpDown numColor in numColores)
                 {
                     this.Controls.Remove(numColor);
+                    numColor.Dispose();
                 }
             }
             if (picColores != null)
@@ -493,6 +495,7 @@ namespace ImgEditSprUtilCPC
                 foreach (PictureBox picColor in picColores)
                 {
                     this.Controls.Remove(picColor);
+                    picColor.Dispose();
                 }
             }
 
@@ -549,6 +552,7 @@ namespace ImgEditSprUtilCPC
                 foreach (PictureBox picPixel in picPixeles)
                 {
                     this.Controls.Remove(picPixel);
+                    picPixel.Dispose();
                 }
             }
 

@@ -200,7 +200,9 @@ namespace ImgEditSprUtilCPC
 		{
 			using (ImgEdit form = Open())
 			{
+				PictureBox old = Cell(form, 0, 0);
 				Get<NumericUpDown>(form, "numZoom").Value = 5;
+				Assert.True(old.IsDisposed);
 				Assert.Equal(new Size(20, 10), Cell(form, 0, 0).Size);
 				Get<Button>(form, "btnMinimun").PerformClick();
 				Assert.Equal(new Size(4, 2), Cell(form, 0, 0).Size);
