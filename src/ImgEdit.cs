@@ -226,13 +226,13 @@ namespace ImgEditSprUtilCPC
                             {
                                 Colores[i] = content[i + 3];
                             }
-                            int Archivo = 19;
+                            int posición = 19;
                             for (int Alto = 0; Alto < content[2]; Alto++)
                             {
                                 for (int Ancho = 0; Ancho < content[1]; Ancho++)
                                 {
-                                    Pixeles[Ancho, Alto] = content[Archivo];
-                                    Archivo++;
+                                    Pixeles[Ancho, Alto] = content[posición];
+                                    posición++;
                                 }
                             }
                             DibujarTintas();
@@ -256,13 +256,13 @@ namespace ImgEditSprUtilCPC
                         {
                             content[i + 3] = Colores[i];
                         }
-                        int Archivo = 19;
+                        int posición = 19;
                         for (int Alto = 0; Alto < height; Alto++)
                         {
                             for (int Ancho = 0; Ancho < width; Ancho++)
                             {
-                                content[Archivo] = Pixeles[Ancho, Alto];
-                                Archivo++;
+                                content[posición] = Pixeles[Ancho, Alto];
+                                posición++;
                             }
                         }
                         System.IO.File.WriteAllBytes(dlgSave.FileName, content);
@@ -358,9 +358,9 @@ namespace ImgEditSprUtilCPC
                         for (int Ancho = 0; Ancho < lastWidth / 2; Ancho++)
                         {
                             int Mirror = lastWidth - Ancho - 1;
-                            byte content = Pixeles[Ancho, Alto];
+                            byte temporal = Pixeles[Ancho, Alto];
                             Pixeles[Ancho, Alto] = Pixeles[Mirror, Alto];
-                            Pixeles[Mirror, Alto] = content;
+                            Pixeles[Mirror, Alto] = temporal;
                         }
                     }
                     DibujarPixeles();
@@ -381,9 +381,9 @@ namespace ImgEditSprUtilCPC
                         for (int Alto = 0; Alto < lastHeight / 2; Alto++)
                         {
                             int Mirror = lastHeight - Alto - 1;
-                            byte content = Pixeles[Ancho, Alto];
+                            byte temporal = Pixeles[Ancho, Alto];
                             Pixeles[Ancho, Alto] = Pixeles[Ancho, Mirror];
-                            Pixeles[Ancho, Mirror] = content;
+                            Pixeles[Ancho, Mirror] = temporal;
                         }
                     }
                     DibujarPixeles();
@@ -411,19 +411,19 @@ namespace ImgEditSprUtilCPC
                         // A separate buffer is needed because writing in place would overwrite
                         // pixels not yet read. Old (x, y) lands at (y, n-1-x): with n = 8 the
                         // top-left pixel goes to the bottom-left.
-                        byte[,] content = new byte[lastWidth, lastHeight];
+                        byte[,] rotado = new byte[lastWidth, lastHeight];
                         for (int Alto = 0; Alto < lastHeight; Alto++)
                         {
                             for (int Ancho = 0; Ancho < lastWidth; Ancho++)
                             {
-                                content[Ancho, (lastHeight - Alto - 1)] = Pixeles[Alto, Ancho];
+                                rotado[Ancho, (lastHeight - Alto - 1)] = Pixeles[Alto, Ancho];
                             }
                         }
                         for (int Alto = 0; Alto < lastHeight; Alto++)
                         {
                             for (int Ancho = 0; Ancho < lastWidth; Ancho++)
                             {
-                                Pixeles[Ancho, Alto] = content[Ancho, Alto];
+                                Pixeles[Ancho, Alto] = rotado[Ancho, Alto];
                             }
                         }
                     }
@@ -449,19 +449,19 @@ namespace ImgEditSprUtilCPC
                         }
                         // Old (x, y) lands at (n-1-y, x): with n = 8 the top-left pixel goes to
                         // the top-right.
-                        byte[,] content = new byte[lastWidth, lastHeight];
+                        byte[,] rotado = new byte[lastWidth, lastHeight];
                         for (int Alto = 0; Alto < lastHeight; Alto++)
                         {
                             for (int Ancho = 0; Ancho < lastWidth; Ancho++)
                             {
-                                content[(lastWidth - Alto - 1), Ancho] = Pixeles[Ancho, Alto];
+                                rotado[(lastWidth - Alto - 1), Ancho] = Pixeles[Ancho, Alto];
                             }
                         }
                         for (int Alto = 0; Alto < lastHeight; Alto++)
                         {
                             for (int Ancho = 0; Ancho < lastWidth; Ancho++)
                             {
-                                Pixeles[Ancho, Alto] = content[Ancho, Alto];
+                                Pixeles[Ancho, Alto] = rotado[Ancho, Alto];
                             }
                         }
                     }
@@ -617,15 +617,15 @@ namespace ImgEditSprUtilCPC
         private int BytesAnchoPorModo()
         {
             // Adjust the last byte if needed
-            int piporm = PixelesPorModo();
+            int pixelesPorByte = PixelesPorModo();
             // The result matches the bytes spanned by the widest shifted copy in btnImage_Click,
-            // whose last pixel sits at offset width + piporm - 2. Mode 0, width 8: asadj 9, 9 / 2
-            // = 4, remainder 1, so 5 bytes; width 7 gives 4. Width 0 still gives 1 byte in every
-            // mode.
-            int asadj = (int)numWidth.Value + piporm - 1;
-            int Result = asadj / piporm;
-            // (Width+piporm-1)/piporm rounded up
-            if ((asadj % piporm) > 0)
+            // whose last pixel sits at offset width + pixelesPorByte - 2. Mode 0, width 8:
+            // anchoAjustado 9, 9 / 2 = 4, remainder 1, so 5 bytes; width 7 gives 4. Width 0 still
+            // gives 1 byte in every mode.
+            int anchoAjustado = (int)numWidth.Value + pixelesPorByte - 1;
+            int Result = anchoAjustado / pixelesPorByte;
+            // (Width+pixelesPorByte-1)/pixelesPorByte rounded up
+            if ((anchoAjustado % pixelesPorByte) > 0)
             {
                 Result++;
             }
@@ -657,9 +657,9 @@ namespace ImgEditSprUtilCPC
             string content = "array byte Inks = { ";
             // Only the inks the mode can use are listed. Mode 1 with the starting values gives {
             // 1, 24, 20, 6 }.
-            for (int tinta = TintasPorModo(), i = 0; i < tinta; i++)
+            for (int tintas = TintasPorModo(), i = 0; i < tintas; i++)
             {
-                content += Colores[i].ToString() + ((i < tinta - 1) ? ", " : " };");
+                content += Colores[i].ToString() + ((i < tintas - 1) ? ", " : " };");
             }
             System.Windows.Forms.Clipboard.Clear();
             System.Windows.Forms.Clipboard.SetText(content);
@@ -667,12 +667,13 @@ namespace ImgEditSprUtilCPC
 
         private void btnImage_Click(object sender, EventArgs e)
         {
-            // The text holds width, height, bytes per row and bytes per copy, then Tinta copies as
-            // #XX hex bytes. Mode 1, 8x8: 3 bytes per row, 24 per copy, 4 copies, 96 image bytes.
+            // The text holds width, height, bytes per row and bytes per copy, then pixelesPorByte
+            // copies as #XX hex bytes. Mode 1, 8x8: 3 bytes per row, 24 per copy, 4 copies, 96
+            // image bytes.
             int anchoPixeles = (int)numWidth.Value;
             int altoPixeles = (int)numHeight.Value;
             int anchoBytes = BytesAnchoPorModo();
-            int Tinta = PixelesPorModo();
+            int pixelesPorByte = PixelesPorModo();
             // One copy of the sprite is emitted per pixel position inside a byte, each shifted
             // right by Desplazamiento pixels. All copies share this buffer.
             byte[,] SpriteCPC = new byte[anchoBytes, altoPixeles];
@@ -680,7 +681,7 @@ namespace ImgEditSprUtilCPC
                 + ", " + anchoBytes.ToString() + ", " + (anchoBytes * altoPixeles).ToString();
 
             // Build a memory image for each displacement pixel in a byte
-            for (int Desplazamiento = 0; Desplazamiento < Tinta; Desplazamiento++)
+            for (int Desplazamiento = 0; Desplazamiento < pixelesPorByte; Desplazamiento++)
             {
                 // Empty local memory image buffer
                 for (int vbucle = 0; vbucle < altoPixeles; vbucle++)
@@ -698,8 +699,8 @@ namespace ImgEditSprUtilCPC
                     for (int hbucle = 0; hbucle < anchoPixeles; hbucle++)
                     {
                         int offsetpixel = hbucle + Desplazamiento;
-                        int offsetbyte = offsetpixel / Tinta;
-                        int offsetbit = offsetpixel % Tinta;
+                        int offsetbyte = offsetpixel / pixelesPorByte;
+                        int offsetbit = offsetpixel % pixelesPorByte;
                         // The mask clears only this pixel's bits before its ink is ORed in, so
                         // pixels already stored in the same byte survive. Mode 1, displacement 1,
                         // x = 6: offsetpixel 7 goes to byte 1, position 3.
