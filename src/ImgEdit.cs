@@ -91,7 +91,7 @@ namespace ImgEditSprUtilCPC
         {
             // Lowering Maximum below the current width makes NumericUpDown pull the width down to
             // it. That fires numSize_ValueChanged and a redraw.
-            numWidth.Maximum = (decimal)AnchoPorModo();
+            numWidth.Maximum = AnchoPorModo();
 
             // Control of the maximum valid ink number after the number of inks changes
             int máximaTinta = TintasPorModo() - 1;
@@ -155,14 +155,14 @@ namespace ImgEditSprUtilCPC
             picColores[actual].BorderStyle = BorderStyle.Fixed3D;
         }
 
-        private void picPixel_MouseClick(object sender, EventArgs e)
+        private void picPixel_MouseClick(object sender, MouseEventArgs e)
         {
             // Click right set transparent color
             PictureBox picture = (PictureBox)sender;
             string[] tag = picture.Tag.ToString().Split(',');
             // Any button other than left paints ink 0. Only this cell is recoloured, with no full
             // redraw.
-            byte inkNumber = ((MouseEventArgs)e).Button == MouseButtons.Left ? actual : (byte)0;
+            byte inkNumber = e.Button == MouseButtons.Left ? actual : (byte)0;
             Pixeles[int.Parse(tag[0]), int.Parse(tag[1])] = inkNumber;
             picture.BackColor = ColorCPC(Colores[inkNumber]);
         }
@@ -649,7 +649,7 @@ namespace ImgEditSprUtilCPC
                 { 127,255,0}, {127,255,127}, {127,255,255},
                 {255,255,0}, {255,255,127}, {255,255,255}
             };
-            return Color.FromArgb(255, (int)RGB[p_color, 0], (int)RGB[p_color, 1], (int)RGB[p_color, 2]);
+            return Color.FromArgb(255, RGB[p_color, 0], RGB[p_color, 1], RGB[p_color, 2]);
         }
 
         private void btnInks_Click(object sender, EventArgs e)
